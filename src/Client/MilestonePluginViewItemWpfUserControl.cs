@@ -24,6 +24,7 @@ namespace MilestonePlugin.Client
     {
         private MilestonePluginViewItemManager _viewItemManager;
         private object _themeChangedReceiver = null;
+        private object _configChangedReceiver = null;
 
         /// <summary>
         /// A single shared client instance is used, so settings applied in LoadConfiguration
@@ -1151,6 +1152,7 @@ namespace MilestonePlugin.Client
             // The receiver handle is kept so Close can unregister it. Without that the handler
             // would stay registered after the view item closes.
             _themeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler, new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
+            _configChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(PluginConfigChangeHandler, new MessageIdFilter(MessageId.Server.ConfigurationChangedIndication));
         }
 
         private void RemoveApplicationEventListeners()
@@ -1158,6 +1160,8 @@ namespace MilestonePlugin.Client
             _viewItemManager.PropertyChangedEvent -= ViewItemManagerPropertyChangedEvent;
             EnvironmentManager.Instance.UnRegisterReceiver(_themeChangedReceiver);
             _themeChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_configChangedReceiver);
+            _configChangedReceiver = null;
         }
 
 

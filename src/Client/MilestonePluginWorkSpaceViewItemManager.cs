@@ -1,6 +1,5 @@
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
-using VideoOS.Platform.ConfigurationItems;
 using VideoOS.Platform.Messaging;
 
 namespace MilestonePlugin.Client

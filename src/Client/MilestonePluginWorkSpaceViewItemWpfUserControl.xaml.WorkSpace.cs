@@ -1,4 +1,3 @@
-using MilestonePlugin.UnifyRestData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
