@@ -15,7 +15,7 @@ namespace MilestonePlugin.Admin
 
         public MilestonePluginUserControl()
         {
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill };
+            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true };
             AddRow(table, "Name:", _nameTextBox);
             AddRow(table, "URL:", _urlTextBox);
             AddRow(table, "User:", _userTextBox);

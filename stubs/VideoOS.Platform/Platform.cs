@@ -53,8 +53,14 @@ namespace VideoOS.Platform
         public ItemNode(Guid kind, Guid parentKind, string name, Image image, string namePlural, Image imagePlural,
             Category category, bool includeInExport, ItemsAllowed itemsAllowed, ItemManager itemManager, List<ItemNode> childItemNodes)
         {
+            Kind = kind;
             ItemManager = itemManager;
         }
+
+        /// <summary>
+        /// The kind of the node's items: the host creates new items of this kind.
+        /// </summary>
+        public Guid Kind { get; }
 
         public ItemManager ItemManager { get; }
     }
