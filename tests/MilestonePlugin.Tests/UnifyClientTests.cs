@@ -116,8 +116,11 @@ namespace MilestonePlugin.Tests
             _client.OpenLayout(_client.GetLayouts()[0], wall, screens);
             Assert.Equal(Positions(windows) + " 0,0,1920,1080 1920,0,1920,1080", Positions(_client.GetExtendedWindows(wall.id)));
 
-            // 1: the layout replaces them all.
-            _client.OpenLayout(_client.GetLayouts()[1], wall, screens);
+            // 1: the layout replaces them all, the same each time it is opened.
+            Layout lobby = _client.GetLayouts()[1];
+            _client.OpenLayout(lobby, wall, screens);
+            Assert.Equal("0,0,1920,540 1920,540,1920,540", Positions(_client.GetExtendedWindows(wall.id)));
+            _client.OpenLayout(lobby, wall, screens);
             Assert.Equal("0,0,1920,540 1920,540,1920,540", Positions(_client.GetExtendedWindows(wall.id)));
         }
 
