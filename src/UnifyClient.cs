@@ -271,8 +271,7 @@ namespace MilestonePlugin
           
             foreach (ExtendedWindow w in layout.windows)
             {
-                ExtendedWindow newWindow = new ExtendedWindow();
-                newWindow = JsonConvert.DeserializeObject<ExtendedWindow>(JsonConvert.SerializeObject(w));
+                ExtendedWindow newWindow = JsonConvert.DeserializeObject<ExtendedWindow>(JsonConvert.SerializeObject(w));
                 newWindow.pos.x = Convert.ToInt32(w.pos.x * x_size);
                 newWindow.pos.y = Convert.ToInt32(w.pos.y * y_size);
                 newWindow.pos.width = Convert.ToInt32(w.pos.width * x_size);
