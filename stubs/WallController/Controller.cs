@@ -122,7 +122,6 @@ namespace WallController
                 return new JObject { ["error"] = "not logged in" };
             }
 
-            JArray windows = (JArray)_data["windows"];
             if (method == "GET" && route == "api/license")
             {
                 return new JObject { ["version"] = "stand-in", ["order"] = 0, ["level"] = "NONE", ["expireDate"] = null };
@@ -133,16 +132,18 @@ namespace WallController
             }
             if (path.Length >= 4 && path[1] == "walls" && path[3] == "windows")
             {
+                JArray windows = (JArray)_data["windows"];
                 string wallId = path[2];
+                IEnumerable<JToken> wallWindows = windows.Where(w => (string)w["wallId"] == wallId);
                 if (method == "GET" && path.Length == 4)
                 {
-                    return new JArray(windows.Where(w => (string)w["wallId"] == wallId));
+                    return new JArray(wallWindows);
                 }
                 if (method == "PATCH" && path.Length == 4)
                 {
                     JObject patch = JObject.Parse(body);
                     HashSet<string> delete = new HashSet<string>(patch["delete"].Values<string>());
-                    foreach (JToken window in windows.Where(w => (string)w["wallId"] == wallId && delete.Contains((string)w["id"])).ToList())
+                    foreach (JToken window in wallWindows.Where(w => delete.Contains((string)w["id"])).ToList())
                     {
                         window.Remove();
                     }
@@ -152,11 +153,11 @@ namespace WallController
                         window["wallId"] = wallId;
                         windows.Add(window);
                     }
-                    return new JArray(windows.Where(w => (string)w["wallId"] == wallId));
+                    return new JArray(wallWindows);
                 }
                 if (method == "PUT" && path.Length == 5)
                 {
-                    JToken old = windows.FirstOrDefault(w => (string)w["wallId"] == wallId && (string)w["id"] == path[4]);
+                    JToken old = wallWindows.FirstOrDefault(w => (string)w["id"] == path[4]);
                     if (old != null)
                     {
                         JObject window = JObject.Parse(body);

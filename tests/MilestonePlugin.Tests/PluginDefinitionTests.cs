@@ -42,8 +42,7 @@ namespace MilestonePlugin.Tests
         [Fact]
         public void ConnectionConfigurationsAreCreatedEditedSavedAndDeleted()
         {
-            Environment.SetEnvironmentVariable("PLATFORM_CONFIGURATION", Path.GetTempFileName());
-            File.Delete(Environment.GetEnvironmentVariable("PLATFORM_CONFIGURATION"));
+            Environment.SetEnvironmentVariable("PLATFORM_CONFIGURATION", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
             EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Administration;
             var definition = new MilestonePluginDefinition();
             definition.Init();
