@@ -352,7 +352,8 @@ namespace MilestonePlugin
 
         public bool AcceptAllCertifications(object sender, X509Certificate certification, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            return true;
+            // Only a certificate that passes the usual chain and name checks is accepted.
+            return sslPolicyErrors == SslPolicyErrors.None;
         }
 
         private string Request(string url, string payload, string method)
@@ -402,9 +403,8 @@ namespace MilestonePlugin
             }
             catch (Exception)
             {
-                
-
-                connected = false;
+                // The error goes on to the caller. The login stays valid for later requests.
+                throw;
             }
             
             

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -38,6 +39,10 @@ namespace MilestonePlugin.Client
         private List<sendCommand> sendCommands;
 
         private List<ExtendedWindow> windows;
+        /// <summary>
+        /// The sources that the folder tree was last built from, as one text.
+        /// </summary>
+        private String treeSources = null;
 
         /// <summary>
         /// Kept across reloads so the chosen wall survives a refresh. It is only defaulted when
@@ -99,16 +104,32 @@ namespace MilestonePlugin.Client
         }
 
         /// <summary>
-        /// Each reload re-reads the configuration and logs in again. The data refresh and redraw
-        /// follow from the login callback.
+        /// Shows a failed controller request in the header, with the usual connection error as its detail.
+        /// </summary>
+        /// <param name="e"></param>
+        private void ShowConnectionError(Exception e)
+        {
+            OutputDebugString(e.Message);
+            _errorTextBlock.Dispatcher.Invoke(delegate ()
+            {
+                _errorTextBlock.Text = "Error";
+                error = "Connection error. Please check the plugin configuration and reload";
+            });
+        }
+
+        /// <summary>
+        /// Each reload re-reads the configuration and logs in again if a matching item was found.
+        /// The data refresh and redraw follow from the login callback.
         /// </summary>
         private void Reload()
         {
             if (debug)       {
                 OutputDebugString("Reload");
             }
-            LoadConfiguration();
-            TryLogin();
+            if (LoadConfiguration())
+            {
+                TryLogin();
+            }
         }
 
         /// <summary>
@@ -449,6 +470,11 @@ namespace MilestonePlugin.Client
             // wall 3840 wide, a canvas 400 wide and a window at x 1920 with width 960 give a left
             // edge of 200 and a width of 100.
             Size s = GetSize(screens);
+            // A wall without a size has no geometry to scale against.
+            if (s.Width == 0 || s.Height == 0)
+            {
+                return;
+            }
             foreach (var window in windows)
             {
 
@@ -590,10 +616,12 @@ namespace MilestonePlugin.Client
                 try
                 {
                     var panel = recursiveFolderFilling(sources, "");
-                    // The tree is only rebuilt when the number of top-level nodes changes. Other
-                    // changes keep the existing nodes and their selection.
-                    if (_sourceTree.Items.Count != panel.Count)
+                    // The tree is only rebuilt when the sources differ from those it was built from.
+                    // Otherwise the existing nodes keep their expansion and selection.
+                    String shownSources = String.Join("\n", sources.Select(s => s.id + "\t" + s.name + "\t" + s.folder));
+                    if (!shownSources.Equals(treeSources))
                     {
+                        treeSources = shownSources;
                         _sourceTree.Items.Clear();
                         foreach(TreeViewItem p in panel)
                         {
@@ -765,12 +793,12 @@ namespace MilestonePlugin.Client
 
         private void CreateSendCommandButtonRow()
         {
-            // With no commands the method returns before clearing, so any earlier buttons remain.
+            // The panel is cleared first, so an empty command list leaves no stale buttons.
+            this._SendCommandPanel.Children.Clear();
             if (sendCommands.Count == 0)
             {
                 return;
             }
-            this._SendCommandPanel.Children.Clear();
             for (int i = 0; i < sendCommands.Count; i++)
             {
                 Button btn = new Button
@@ -843,7 +871,15 @@ namespace MilestonePlugin.Client
                 return;
             }
 
-            this.unifyClient.ReplaceWindow(rsource, w, this.selectedWall);
+            try
+            {
+                this.unifyClient.ReplaceWindow(rsource, w, this.selectedWall);
+            }
+            catch (Exception ex)
+            {
+                ShowConnectionError(ex);
+                return;
+            }
 
             // Reloads after the change so the window grid shows the new assignment from the
             // controller.
@@ -887,7 +923,15 @@ namespace MilestonePlugin.Client
                 }
                 // The window list is refetched for the new wall off the UI thread. The drawing is
                 // then posted back at Loaded priority.
-                windows = this.unifyClient.GetExtendedWindows(this.selectedWall.id).ToList();                
+                try
+                {
+                    windows = this.unifyClient.GetExtendedWindows(this.selectedWall.id).ToList();
+                }
+                catch (Exception ex)
+                {
+                    ShowConnectionError(ex);
+                    return;
+                }
                 this._WindowCanvas.Dispatcher.Invoke(delegate () {
                     if (debug)
                     {
@@ -908,14 +952,14 @@ namespace MilestonePlugin.Client
         /// <param name="e"></param>
         private void _ReloadBtn_Click(object sender, RoutedEventArgs e)
         {
-            // The reload starts first. The dot animation then runs on the UI thread and blocks it
-            // for about 600 ms.
+            // The reload starts first. The dot animation then takes about 600 ms, waiting without
+            // blocking the UI thread.
             this.Reload();
-            this._ReloadBtn.Dispatcher.Invoke(delegate () {
+            this._ReloadBtn.Dispatcher.Invoke(async delegate () {
                 for (int i = 0; i < 3; i++)
                 {
                     _ReloadBtn.Content = _ReloadBtn.Content?.ToString() + ".";
-                    Thread.Sleep(200);
+                    await Task.Delay(200);
                 }
                 _ReloadBtn.Content = "Reload";
             });
@@ -925,7 +969,15 @@ namespace MilestonePlugin.Client
         {
             // Sends the clear request for the current wall with the cached screen list, then
             // reloads to show the result.
-            unifyClient.clearWall(this.selectedWall, screens);
+            try
+            {
+                unifyClient.clearWall(this.selectedWall, screens);
+            }
+            catch (Exception ex)
+            {
+                ShowConnectionError(ex);
+                return;
+            }
             this.Reload();
         }
 
@@ -971,14 +1023,29 @@ namespace MilestonePlugin.Client
             Layout l = (Layout)((sender as Button).Tag);
             // Opens the layout on the selected wall using the cached screens. The reload then
             // refreshes the window grid.
-            this.unifyClient.OpenLayout(l, this.selectedWall, this.screens);
+            try
+            {
+                this.unifyClient.OpenLayout(l, this.selectedWall, this.screens);
+            }
+            catch (Exception ex)
+            {
+                ShowConnectionError(ex);
+                return;
+            }
             Reload();
         }
 
         private void OnSendcommandButtonClick(object sender, EventArgs e)
         {
             sendCommand l = (sendCommand)((sender as Button).Tag);
-            this.unifyClient.SendsendCommand(l);
+            try
+            {
+                this.unifyClient.SendsendCommand(l);
+            }
+            catch (Exception ex)
+            {
+                ShowConnectionError(ex);
+            }
         }
 
      

@@ -105,19 +105,32 @@ namespace MilestonePlugin.Client
             // marshalled back through the dispatcher.
             Thread thread = new Thread(new ThreadStart(() =>
                 {
-                    walls = unifyClient.GetWalls().ToList();
-                    // Keeps the current wall if the refreshed list contains it, otherwise falls
-                    // back to the first wall.
-                    if (selectedWall == null || !walls.Contains(selectedWall))
-                        selectedWall = walls[0];
+                    try
+                    {
+                        walls = unifyClient.GetWalls().ToList();
+                        // Without a wall there is nothing to show.
+                        if (walls.Count == 0)
+                        {
+                            _errorTextBlock.Dispatcher.Invoke(() => _errorTextBlock.Text = "No Wall");
+                            return;
+                        }
+                        // Keeps the current wall if the refreshed list holds its id, otherwise falls
+                        // back to the first wall.
+                        selectedWall = walls.Find(w => w.id == selectedWall?.id) ?? walls[0];
 
-                    layouts = unifyClient.GetLayouts().ToList();
-                    screens = unifyClient.GetScreens().ToList();
-                    sources = unifyClient.GetExtendedSources().ToList();
-                    sendCommands = unifyClient.GetSendCommands().ToList();
-                    // Only windows of the selected wall are fetched, so the wall must be resolved
-                    // first.
-                    windows = unifyClient.GetWindows(selectedWall.id).ToList();
+                        layouts = unifyClient.GetLayouts().ToList();
+                        screens = unifyClient.GetScreens().ToList();
+                        sources = unifyClient.GetExtendedSources().ToList();
+                        sendCommands = unifyClient.GetSendCommands().ToList();
+                        // Only windows of the selected wall are fetched, so the wall must be resolved
+                        // first.
+                        windows = unifyClient.GetWindows(selectedWall.id).ToList();
+                    }
+                    catch (Exception)
+                    {
+                        _errorTextBlock.Dispatcher.Invoke(() => _errorTextBlock.Text = "Connection Error");
+                        return;
+                    }
 
                     if (selectedSource == null && sources.Count > 0)
                         selectedSource = sources[0];
@@ -147,6 +160,8 @@ namespace MilestonePlugin.Client
 
         private void FillWallSelectBox()
         {
+            // Detaching first keeps the clearing and repeated fills from raising the handler.
+            comboBox.SelectionChanged -= ComboBox_SelectionChanged;
             comboBox.Items.Clear();
 
             foreach (Wall wall in walls)
@@ -160,12 +175,10 @@ namespace MilestonePlugin.Client
                 comboBox.Items.Add(cbItem);
             }
 
-            // Detaching first keeps repeated fills from attaching the handler twice.
-            comboBox.SelectionChanged -= ComboBox_SelectionChanged;
             comboBox.SelectionChanged += ComboBox_SelectionChanged;
-            // Selecting index 0 raises ComboBox_SelectionChanged, which makes the first listed
-            // wall current and redraws its windows.
-            comboBox.SelectedIndex = 0;
+            // Selecting the current wall raises ComboBox_SelectionChanged, which redraws its
+            // windows.
+            comboBox.SelectedIndex = walls.IndexOf(selectedWall);
         }
 
         private void DrawWindows()
@@ -184,6 +197,9 @@ namespace MilestonePlugin.Client
                 MessageBox.Show("Clean Windows");
 
             Size size = GetSize(screens);
+            // A wall without a size has no geometry to scale against.
+            if (size.Width == 0 || size.Height == 0)
+                return;
 
             foreach (ExtendedWindow w in windows)
             {
@@ -377,7 +393,15 @@ namespace MilestonePlugin.Client
             if (window == null)
                 return;
 
-            unifyClient.ReplaceWindow(selectedSource, window, selectedWall);
+            try
+            {
+                unifyClient.ReplaceWindow(selectedSource, window, selectedWall);
+            }
+            catch (Exception)
+            {
+                _errorTextBlock.Text = "Connection Error";
+                return;
+            }
             // Reloads so the drawn windows show the wall's state after the replacement.
             Reload();
         }
@@ -401,7 +425,15 @@ namespace MilestonePlugin.Client
                 {
                     if (debug)
                         MessageBox.Show("ComboBoxSelectionChange Thread started");
-                    windows = unifyClient.GetWindows(selectedWall.id).ToList();
+                    try
+                    {
+                        windows = unifyClient.GetWindows(selectedWall.id).ToList();
+                    }
+                    catch (Exception)
+                    {
+                        _errorTextBlock.Dispatcher.Invoke(() => _errorTextBlock.Text = "Connection Error");
+                        return;
+                    }
                     _WindowCanvas.Dispatcher.Invoke(() => 
                     {
                         if (debug) 
@@ -433,7 +465,15 @@ namespace MilestonePlugin.Client
         private void OnLayoutButtonClick(object sender, EventArgs e)
         {
             Layout layout = (Layout)((Button)sender).Tag;
-            unifyClient.OpenLayout(layout, selectedWall, screens);
+            try
+            {
+                unifyClient.OpenLayout(layout, selectedWall, screens);
+            }
+            catch (Exception)
+            {
+                _errorTextBlock.Text = "Connection Error";
+                return;
+            }
             // Reloads so the window drawing reflects the opened layout.
             Reload();
         }
@@ -444,7 +484,14 @@ namespace MilestonePlugin.Client
             sendCommand sendCommand = (sendCommand)((Button)sender).Tag;
             MessageBox.Show("hi");
             MessageBox.Show(sendCommand.name + "hi");
-            unifyClient.SendsendCommand(sendCommand);
+            try
+            {
+                unifyClient.SendsendCommand(sendCommand);
+            }
+            catch (Exception)
+            {
+                _errorTextBlock.Text = "Connection Error";
+            }
         }
 
         private void ViewItemWpfUserControl_ClickEvent(object sender, EventArgs e)
@@ -459,7 +506,15 @@ namespace MilestonePlugin.Client
 
         private void _ClearWallBtn_Click(object sender, RoutedEventArgs e)
         {
-            unifyClient.clearWall(selectedWall, screens);
+            try
+            {
+                unifyClient.clearWall(selectedWall, screens);
+            }
+            catch (Exception)
+            {
+                _errorTextBlock.Text = "Connection Error";
+                return;
+            }
             // Reloads so the canvas shows the wall after it is cleared.
             Reload();
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using WallController;
@@ -66,6 +67,8 @@ namespace MilestonePlugin.Tests
             Assert.False(wrongPassword.IsConnected());
 
             Assert.False(Login(Connect(null, null)));
+
+            Assert.False(_client.AcceptAllCertifications(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
         }
 
         [Fact]
@@ -139,6 +142,7 @@ namespace MilestonePlugin.Tests
 
             _client.clearWall(wall, _client.GetScreens().ToList());
             Assert.Empty(_client.GetExtendedWindows(wall.id));
+            Assert.Throws<WebException>(() => _client.ReplaceWindow(yard, windows[1], wall));
 
             _client.SendsendCommand(_client.GetSendCommands()[1]);
             Assert.Equal("command-alarm", (string)Assert.Single(_controller.SentCommands)["id"]);
