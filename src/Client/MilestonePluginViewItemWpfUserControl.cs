@@ -311,12 +311,7 @@ namespace MilestonePlugin.Client
                     }
                     catch (Exception e)
                     {
-                        OutputDebugString(e.Message);
-                        _errorTextBlock.Dispatcher.Invoke(delegate ()
-                        {
-                            _errorTextBlock.Text = "Error";
-                            error = "Connection error. Please check the plugin configuration and reload";
-                        });
+                        ShowConnectionError(e);
                         return;
                     }
 
@@ -615,12 +610,12 @@ namespace MilestonePlugin.Client
 
                 try
                 {
-                    var panel = recursiveFolderFilling(sources, "");
                     // The tree is only rebuilt when the sources differ from those it was built from.
                     // Otherwise the existing nodes keep their expansion and selection.
                     String shownSources = String.Join("\n", sources.Select(s => s.id + "\t" + s.name + "\t" + s.folder));
                     if (!shownSources.Equals(treeSources))
                     {
+                        var panel = recursiveFolderFilling(sources, "");
                         treeSources = shownSources;
                         _sourceTree.Items.Clear();
                         foreach(TreeViewItem p in panel)
