@@ -350,7 +350,7 @@ namespace MilestonePlugin
         }
 
 
-        public bool AcceptAllCertifications(object sender, X509Certificate certification, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        public bool ValidateServerCertificate(object sender, X509Certificate certification, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             // Only a certificate that passes the usual chain and name checks is accepted.
             return sslPolicyErrors == SslPolicyErrors.None;
@@ -371,7 +371,7 @@ namespace MilestonePlugin
             }
 
             webRequest.ServerCertificateValidationCallback =
-            new RemoteCertificateValidationCallback(AcceptAllCertifications);
+            new RemoteCertificateValidationCallback(ValidateServerCertificate);
 
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
@@ -388,26 +388,15 @@ namespace MilestonePlugin
             }
 
             
+            // An error response throws a WebException, which goes on to the caller. The login stays
+            // valid for later requests.
             string responseString = null;
-            try
+            var webResponse = webRequest.GetResponse();
+            using (var reader = new StreamReader(webResponse.GetResponseStream()))
             {
-                var webResponse = webRequest.GetResponse();
-                using (var reader = new StreamReader(webResponse.GetResponseStream()))
-                {
-                  
-
-                    responseString = reader.ReadToEnd();
-
-                }
-
+                responseString = reader.ReadToEnd();
             }
-            catch (Exception)
-            {
-                // The error goes on to the caller. The login stays valid for later requests.
-                throw;
-            }
-            
-            
+
             return responseString;
         }
 

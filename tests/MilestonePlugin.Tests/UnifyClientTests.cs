@@ -68,7 +68,7 @@ namespace MilestonePlugin.Tests
 
             Assert.False(Login(Connect(null, null)));
 
-            Assert.False(_client.AcceptAllCertifications(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.False(_client.ValidateServerCertificate(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
         }
 
         [Fact]
