@@ -113,8 +113,8 @@ namespace MilestonePlugin
         public string name;
         public string wallId;
         public ExtendedSource source;
-        public Rectangle1 pos;
-        public Rectangle2 viewport;
+        public PositionRectangle pos;
+        public EdgeRectangle viewport;
         public string layoutId;
 
         [JsonExtensionData]
@@ -144,7 +144,7 @@ namespace MilestonePlugin
         private IDictionary<string, JToken> _additionalData = new Dictionary<string, JToken>();
     }
 
-    public class Rectangle1                       // old position representation
+    public class PositionRectangle                // old position representation
     {
         public int x;
         public int y;
@@ -152,7 +152,7 @@ namespace MilestonePlugin
         public int height;
     }
 
-    public class Rectangle2                       // new viewport representation
+    public class EdgeRectangle                    // new viewport representation
     {
         public int left;
         public int top;

@@ -322,7 +322,7 @@ namespace MilestonePlugin
         private bool WindowOverlap(ExtendedWindow w1, ExtendedWindow w2)
         {
             int buffer = 10;
-            Rectangle2 pos1 = new Rectangle2()
+            EdgeRectangle pos1 = new EdgeRectangle()
             {
                 left = w1.pos.x + buffer,
                 top = w1.pos.y + buffer,
@@ -331,7 +331,7 @@ namespace MilestonePlugin
 
             };
 
-            Rectangle2 pos2 = new Rectangle2()
+            EdgeRectangle pos2 = new EdgeRectangle()
             {
                 left = w2.pos.x + buffer,
                 top = w2.pos.y + buffer,
