@@ -265,8 +265,8 @@ namespace MilestonePlugin
             
             List<ExtendedWindow> addWindows = new List<ExtendedWindow>();
             List<string> toDelete = new List<string>();
-            float x_size = (float)wall.getSize(screens).width / (float)layout.width;
-            float y_size = (float)wall.getSize(screens).height / (float)layout.height;
+            float x_size = (float)wall.getSize(screens).width / layout.width;
+            float y_size = (float)wall.getSize(screens).height / layout.height;
 
           
             foreach (ExtendedWindow w in layout.windows)

@@ -197,9 +197,7 @@ namespace MilestonePlugin.Client
             }
             // Login completes through this callback rather than by return value, so the data
             // refresh starts from LoginCallback.
-            UnifyClient.LoginCallback callback = new UnifyClient.LoginCallback(LoginCallback);
-
-            this.unifyClient.Login(callback, null, null);
+            this.unifyClient.Login(LoginCallback, null, null);
         }
 
         /// <summary>
@@ -543,8 +541,8 @@ namespace MilestonePlugin.Client
             // executors' screens.
             if ("area".Equals(this.selectedWall.type))
             {
-                s.Width = (double)this.selectedWall.areaWidth;
-                s.Height = (double)this.selectedWall.areaHeight;
+                s.Width = this.selectedWall.areaWidth;
+                s.Height = this.selectedWall.areaHeight;
             }
             else
             {
@@ -560,11 +558,11 @@ namespace MilestonePlugin.Client
                         int maxy = e.y + screen.height;
                         if (s.Width < maxx)
                         {
-                            s.Width = (double)maxx;
+                            s.Width = maxx;
                         }
                         if (s.Height < maxy)
                         {
-                            s.Height = (double)maxy;
+                            s.Height = maxy;
                         }
 
 

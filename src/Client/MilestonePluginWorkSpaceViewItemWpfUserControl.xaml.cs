@@ -77,8 +77,7 @@ namespace MilestonePlugin.Client
         {
             if (debug)
                 MessageBox.Show("TryLogin");
-            UnifyClient.LoginCallback callback = new UnifyClient.LoginCallback(LoginCallback);
-            unifyClient.Login(callback, null, null);
+            unifyClient.Login(LoginCallback, null, null);
         }
 
         private void LoginCallback(Boolean success)
@@ -204,10 +203,10 @@ namespace MilestonePlugin.Client
             {
                 // Wall units map linearly to canvas pixels, e.g. wall width 3840, canvas 960: x
                 // 1920 becomes 480, width 960 becomes 240.
-                double windowX = ((double)w.pos.x / (double)size.Width) * width;
-                double windowY = ((double)w.pos.y / (double)size.Height) * height;
-                double windowWidth = ((double)w.pos.width / (double)size.Width) * width;
-                double windowHeight = ((double)w.pos.height / (double)size.Height) * height;
+                double windowX = (w.pos.x / size.Width) * width;
+                double windowY = (w.pos.y / size.Height) * height;
+                double windowWidth = (w.pos.width / size.Width) * width;
+                double windowHeight = (w.pos.height / size.Height) * height;
 
                 CreateWindow(windowX, windowY, windowWidth, windowHeight, w);
             }
