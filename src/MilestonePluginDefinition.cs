@@ -31,7 +31,7 @@ namespace MilestonePlugin
         private List<ToolsOptionsDialogPlugin> _toolsOptionsDialogPlugins = new List<ToolsOptionsDialogPlugin>();
         private static Image _treeNodeImage = Properties.Resources.FavIcon;
         private static Image _topTreeNodeImage = Properties.Resources.Server;
-        private UserControl _treeNodeInofUserControl;
+        private UserControl _treeNodeInfoUserControl;
         #region Private fields
 
         /// <summary>
@@ -253,8 +253,8 @@ namespace MilestonePlugin
         /// </remarks>
         public override UserControl GenerateUserControl()
         {
-            _treeNodeInofUserControl = new Admin.HelpPage();
-            return _treeNodeInofUserControl;
+            _treeNodeInfoUserControl = new Admin.HelpPage();
+            return _treeNodeInfoUserControl;
         }
 
         /// <summary>

@@ -40,25 +40,25 @@ namespace MilestonePlugin
                 return;
             }
             url = url.Trim();
-            System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("^https?:\\/\\/.*");
-            if (!r.IsMatch(url))
+            System.Text.RegularExpressions.Regex protocol = new System.Text.RegularExpressions.Regex("^https?:\\/\\/.*");
+            if (!protocol.IsMatch(url))
             {
 
                 url = "http://" + url;
             }
 
-            System.Text.RegularExpressions.Regex r2 = new System.Text.RegularExpressions.Regex(@"(([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}|localhost)");
-            if (!r2.IsMatch(url))
+            System.Text.RegularExpressions.Regex host = new System.Text.RegularExpressions.Regex(@"(([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}|localhost)");
+            if (!host.IsMatch(url))
             {
                 return;
             }
 
 
-            System.Text.RegularExpressions.Regex r3 = new System.Text.RegularExpressions.Regex(":\\d+\\/?$");
-            if (!r3.IsMatch(url))
+            System.Text.RegularExpressions.Regex port = new System.Text.RegularExpressions.Regex(":\\d+\\/?$");
+            if (!port.IsMatch(url))
             {
-                System.Text.RegularExpressions.Regex http = new System.Text.RegularExpressions.Regex("^https");
-                if (http.IsMatch(url))
+                System.Text.RegularExpressions.Regex https = new System.Text.RegularExpressions.Regex("^https");
+                if (https.IsMatch(url))
                 {
                     url += ":443";
                 }

@@ -1030,10 +1030,10 @@ namespace MilestonePlugin.Client
 
         private void OnSendcommandButtonClick(object sender, EventArgs e)
         {
-            sendCommand l = (sendCommand)((sender as Button).Tag);
+            sendCommand command = (sendCommand)((sender as Button).Tag);
             try
             {
-                this.unifyClient.SendsendCommand(l);
+                this.unifyClient.SendsendCommand(command);
             }
             catch (Exception ex)
             {
